@@ -39,15 +39,7 @@ namespace ZalleDor
     {
     }
 
-    public class frmCountryList : Form
-    {
-    }
-
     public class frmGraph : Form
-    {
-    }
-
-    public class frmStateProvMap : Form
     {
     }
 

@@ -9,6 +9,13 @@ namespace ZalleDor
         public static List<int> countryCounterUnique = new List<int>();
     }
 
+    /// <summary>
+    /// The country data with the countries worked marked.
+    /// </summary>
+    public class frmCountryList : Form
+    {
+    }
+
     public static class Lookups
     {
     }

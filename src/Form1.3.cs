@@ -36,6 +36,8 @@ namespace ZalleDor
         private void fileTimer_Tick(object sender, EventArgs e)
         {
             UpdateClocks();
+            CountOperatingTime();
+            ReloadIfLogChanged();
         }
 
         private void tmrOnStartAfterLoad_Tick(object sender, EventArgs e)
@@ -218,6 +220,10 @@ namespace ZalleDor
         {
         }
 
+        private void CountOperatingTime()
+        {
+        }
+
         #endregion
 
         #region Entry fields
@@ -239,6 +245,10 @@ namespace ZalleDor
         }
 
         private void UpdateCustomizedColorsAndFonts()
+        {
+        }
+
+        private void ReloadIfLogChanged()
         {
         }
 

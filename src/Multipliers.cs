@@ -24,3 +24,13 @@ namespace NAQP
         }
     }
 }
+
+namespace ZalleDor
+{
+    /// <summary>
+    /// The sections as a grid of boxes, the worked ones colored.
+    /// </summary>
+    public class frmStateProvMap : Form
+    {
+    }
+}
