@@ -886,9 +886,8 @@ namespace ZalleDor
         {
             if (qso.fldSPCNum != null && qso.fldSPCNum.Length > 0)
             {
-                // This single-contact path does not include the "K1USN SST" exception used when
-                // loading.
-                if (qso.fldContinent == "NA" || qso.fldSPCNum == "HI")
+                // As when loading: with "K1USN SST", stations on every continent count.
+                if (qso.fldContinent == "NA" || qso.fldSPCNum == "HI" || Variables.userOther1 == "K1USN SST")
                 {
                     if (qso.fldSPCNum.ToUpper() != "USA" && qso.fldSPCNum.ToUpper() != "CANADA" && qso.fldSPCNum.ToUpper() != "ALASKA" && qso.fldSPCNum.ToUpper() != "HAWAII")
                     {

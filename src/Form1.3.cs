@@ -196,32 +196,71 @@ namespace ZalleDor
 
         #region Multipliers and score
 
+        // The section boxes by name, the sections worked as "band SPC", and the points.
+        private System.Collections.Generic.Dictionary<string, Label> sectionLabels;
+        private readonly System.Collections.Generic.HashSet<string> sectionsWorked = new System.Collections.Generic.HashSet<string>();
+        private int scorePoints;
+
+        // Saved, so the total runs on over restarts.
+        [Saved] public static double OperatingSeconds;
+
         private void PopulaterMasterSectionList()
         {
+            // The free area left of the NA DX list, under its caption.
+            int top = lblDXList.Bottom + 2;
+            sectionLabels = frmStateProvMap.Boxes(this, new Rectangle(lvDXSpot.Left, top, lstCountryWorked.Left - lvDXSpot.Left - 3, labelSectionBottom.Top - top));
         }
 
         private void ColorSectionsWorkedOnLoad()
         {
+            // Every path that reloads the log comes here, so the score is counted again too.
+            sectionsWorked.Clear();
+            scorePoints = 0;
+            lock (QSOList.QSOlist)
+            {
+                foreach (VariablesQSORecord q in QSOList.QSOlist) { UpdateScoreTotals(q); }
+            }
+            foreach (var l in sectionLabels)
+            {
+                l.Value.BackColor = sectionsWorked.Contains(Variables.currentBand + " " + l.Key) ? frmStateProvMap.Worked : lblDXList.BackColor;
+            }
         }
 
         private void ColorSectionsWorkedSingle(string spc)
         {
+            Label l;
+            if (sectionLabels.TryGetValue(spc.ToUpper(), out l)) { l.BackColor = frmStateProvMap.Worked; }
         }
 
         private void UpdateScoreTotals(VariablesQSORecord qso)
         {
+            // One point a contact; a section once a band.
+            scorePoints++;
+            if (OtherMultiplierLists.Sections.Contains(qso.fldSPCNum.ToUpper())) { sectionsWorked.Add(qso.fldBand + " " + qso.fldSPCNum.ToUpper()); }
         }
 
         private void UpdateScoreLabels()
         {
+            int mults = sectionsWorked.Count + OtherMultiplierLists.Count;
+            label10.Text = QSOList.QSOlist.Count + " Contacts";
+            label11.Text = mults + " Mults";
+            label12.Text = scorePoints + " Points";
+            lblScorePoints.Text = "Score: " + scorePoints * mults;
+            // LogTheContact logs this text as the serial sent.
+            lblSerialNext.Text = (QSOList.QSOlist.Count + 1).ToString();
         }
 
         private void UpdateTotalOperatingTime()
         {
+            // A second line under the button's own text, which its click sets.
+            TimeSpan t = TimeSpan.FromSeconds(OperatingSeconds);
+            btnOpTime.Text = btnOpTime.Text.Split('\n')[0] + "\nOp time " + (int)t.TotalHours + t.ToString(@"\:mm\:ss");
         }
 
         private void CountOperatingTime()
         {
+            if (TrackOperatingTime) { OperatingSeconds += fileTimer.Interval / 1000.0; }
+            UpdateTotalOperatingTime();
         }
 
         #endregion
