@@ -219,18 +219,11 @@ namespace ZalleDor
                 txtEntryBand.Text = Variables.currentBand;
                 txtEntryMode.Text = Variables.currentMode;
             }
-            // Reports are fixed values here, 599 for CW and 59 otherwise. The configurable RST
-            // defaults are not used.
-            if (Variables.currentMode == "CW")
-            {
-                txtEntryRSTR.Text = "599";
-                txtEntryRSTS.Text = "599";
-            }
-            else
-            {
-                txtEntryRSTR.Text = "59";
-                txtEntryRSTS.Text = "59";
-            }
+            // Reports are the RST defaults (Settings > RST Defaults) of the current mode's group.
+            string group = Radio.PH_CWorDig(Variables.currentMode);
+            string rst = group == "CW" ? Variables.RSTDefaultCW : group == "PH" ? Variables.RSTDefaultPH : Variables.RSTDefaultDIG;
+            txtEntryRSTR.Text = rst;
+            txtEntryRSTS.Text = rst;
             // The date is UTC, while the time is copied from the UTC clock label.
             DateTime thisDateTime = System.DateTime.UtcNow;
             txtEntryDate.Text = thisDateTime.ToString("yyyy/MM/dd");

@@ -230,10 +230,31 @@ namespace ZalleDor
 
         private void txtEntryCall_Leave(object sender, EventArgs e)
         {
+            string call = txtEntryCall.Text.Trim().ToUpper();
+            if (call.Length == 0) { return; }
+            // A DX country also becomes the SPC, through the country box's TextChanged.
+            string[] country = Lookups.LookupCountry(call);
+            txtEntryCountryWorked.Text = country == null ? "" : country[0];
+            txtEntryContinent.Text = country == null ? "" : country[1];
+            txtEntryPrefix.Text = Lookups.CallPrefix(call);
+            string[] known;
+            if (HistoryFile.Calls.TryGetValue(call, out known))
+            {
+                if (txtEntryNameR.TextLength == 0) { txtEntryNameR.Text = known[0]; }
+                if (txtEntrySpcNum.TextLength == 0) { txtEntrySpcNum.Text = known[1]; }
+            }
+            if (Variables.FillFieldsWhenTabbingFromCall) { FillFieldsWhenTabbingFromCallField(); }
+            if (Variables.ListPreviousMatchesOnCallTab) { MainWorker.ListCallsInMainList(this, listView1, -1); }
         }
 
         private void CheckClass()
         {
+            // A class is the number of transmitters and a category letter, A to F.
+            if (!System.Text.RegularExpressions.Regex.IsMatch(txtEntryClass.Text, "^[1-9][0-9]?[A-F]$"))
+            {
+                System.Media.SystemSounds.Beep.Play();
+                lblDialogue.Text = "The class " + txtEntryClass.Text + " is not valid.  A class is the number of transmitters followed by a letter from A to F, e.g. 2A.";
+            }
         }
 
         #endregion
