@@ -256,20 +256,100 @@ namespace ZalleDor
 
         #region Network logging, band status and chat
 
+        // A TCP client has the whole log.
+        private bool tcpLogReceived;
+
         private void SubscribeNetworkBandAndChat(NetworkBandAndChat network)
         {
+            network.Received = (message, own) => BeginInvoke(new Action(() => NetworkMessage(message, own)));
+            try
+            {
+                if (NetworkLogging.TCPNetworkLogging || NetworkBandAndChat.NetworkFunctionsEnabled) { network.StartService(NetworkLogging.TCPNetworkClient); }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Network");
+            }
+        }
+
+        // On the UI thread. The server passes a client's message on to all stations, itself too,
+        // so all take contacts in one order and number them alike.
+        private void NetworkMessage(string message, bool own)
+        {
+            bool client = NetworkLogging.TCPNetworkClient;
+            string type = NetworkLogging.Tag(message, "TRANSACTION"), data = NetworkLogging.Tag(message, "XMLDATA");
+            if (!client && type == "REQUEST")
+            {
+                TellTCPClientsAboutFileChange();
+                return;
+            }
+            if (!client && !own)
+            {
+                NetworkLogging.NBaC.SendFromServerToClients(message);
+                return;
+            }
+            if (type == "CHAT")
+            {
+                NetworkLogging.formNetworkDisplay.ShowChat(NetworkLogging.Tag(message, "FROM"), data);
+                return;
+            }
+            if (type == "LOG" && client)
+            {
+                // Asked for, or the server rebuilt it.
+                QSOList.QSOlist.Clear();
+                MainWorker.LastLoadedPrimaryKeyNumberIncrement = 0;
+                tcpLogReceived = true;
+                lblDialogue.Text = "Log received from " + NetworkBandAndChat.ServerName + ".";
+            }
+            else if (type != "ADD")
+            {
+                return;
+            }
+            foreach (VariablesQSORecord qso in NetworkLogging.ReadStringRecords(data))
+            {
+                if (type == "ADD")
+                {
+                    // Only the server stores contacts.
+                    qso.fldPrimaryKey = MainWorker.LastLoadedPrimaryKeyNumberIncrement + 1;
+                    if (!client) { MainWorker.AddRecord(qso, 0); }
+                    NetworkLogging.TCPEntryVerified |= own || qso.fldStation == NetworkBandAndChat.thisClientName;
+                }
+                MainWorker.LastLoadedPrimaryKeyNumberIncrement = qso.fldPrimaryKey;
+                QSOList.QSOlist.Add(qso);
+                NetworkLogging.formNetworkDisplay.ShowContact(qso);
+            }
+            UpdateMultiplierListsOnLoad();
+            ColorSectionsWorkedOnLoad();
+            UpdateScoreLabels();
+            MainWorker.ListCallsInMainList(this, listView1, -1);
         }
 
         private void TellTCPClientsAboutFileChange()
         {
+            if (NetworkLogging.TCPNetworkLogging)
+            {
+                NetworkLogging.NBaC.SendFromServerToClients(NetworkLogging.Message("LOG", string.Concat(QSOList.QSOlist.Select(NetworkLogging.CreateStringRecord))));
+            }
         }
 
         private void tmrTCPCheckRequest_Tick(object sender, EventArgs e)
         {
+            // A client asks for the whole log until it has it, again after each lost link.
+            if (!NetworkLogging.NBaC.Connected)
+            {
+                tcpLogReceived = false;
+                lblDialogue.Text = "Waiting for the server " + NetworkBandAndChat.ServerName + ":" + NetworkBandAndChat.ServerPort + (NetworkLogging.TCPEntryVerified ? "" : "; the last contact goes then");
+            }
+            else if (!tcpLogReceived)
+            {
+                NetworkLogging.NBaC.SendFromClientToServer(NetworkLogging.Message("REQUEST", ""));
+            }
         }
 
         private void bandStatusAndChatToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            // Each station's band from its last contact.
+            QSOList.QSOlist.ForEach(NetworkLogging.formNetworkDisplay.ShowContact);
             NetworkLogging.formNetworkDisplay.Show();
         }
 
