@@ -240,16 +240,63 @@ namespace ZalleDor
 
         #region Persistence
 
-        private void AssignColors(bool customized)
+        // The log's stamp file time at the last look.
+        private DateTime logStamp;
+
+        // The saved colors: the form, its caption labels and, when asked, the entry boxes.
+        private void AssignColors(bool textBoxes)
         {
+            BackColor = Variables.FormColor;
+            // The entry boxes' captions have no colors of their own: they take the form's.
+            ForeColor = Variables.FormForeColor;
+            foreach (Control c in Controls)
+            {
+                if (c is Label && !c.Name.StartsWith("lblEntry")) { c.BackColor = Variables.LabelBackColor; c.ForeColor = Variables.LabelForeColor; }
+                if (c is TextBox && textBoxes) { c.BackColor = Variables.TextBoxBackColor; c.ForeColor = Variables.TextBoxForeColor; }
+            }
         }
 
+        // The saved fonts: the lists', the entry boxes', the score's (FormFont), the captions'.
         private void UpdateCustomizedColorsAndFonts()
         {
+            listView1.Font = Variables.MainListFont;
+            lvDXSpot.Font = Variables.DXListFont;
+            foreach (Control c in Controls)
+            {
+                if (c is TextBox) { c.Font = Variables.TextBoxFont; }
+                if (c is Label && !c.Name.StartsWith("lblEntry")) { c.Font = c == lblScorePoints ? Variables.FormFont : Variables.LabelFont; }
+            }
         }
 
+        /// <summary>
+        /// Picks up what another copy sharing the log file did: contacts it added, or a log it
+        /// rebuilt (sort, new contest), which its stamp file tells.
+        /// </summary>
         private void ReloadIfLogChanged()
         {
+            // Our own save is under way, or a TCP client's log is the server's.
+            if (accessingDatabase || backgroundWorker1.IsBusy || (NetworkLogging.TCPNetworkLogging && NetworkLogging.TCPNetworkClient)) { return; }
+            DateTime stamp = File.GetLastWriteTimeUtc(MainWorker.userPathFile + ".stamp");
+            bool rebuilt = logStamp != default(DateTime) && stamp != logStamp;
+            int count = QSOList.QSOlist.Count;
+            try
+            {
+                if (rebuilt) { MainWorker.OpenLogFile(MainWorker.userPathFile); }
+                else { MainWorker.UpdateLogFile(MainWorker.userPathFile); }
+                logStamp = stamp;
+            }
+            catch
+            {
+                // The other copy is rebuilding the file right now: the next tick reads it.
+            }
+            AccessDatabaseManager.CloseMDBConnection();
+            if (rebuilt || QSOList.QSOlist.Count != count)
+            {
+                UpdateMultiplierListsOnLoad();
+                ColorSectionsWorkedOnLoad();
+                UpdateScoreLabels();
+                MainWorker.ListCallsInMainList(this, listView1, -1);
+            }
         }
 
         #endregion

@@ -15,7 +15,8 @@ namespace ZalleDor
         }
 
         /// <summary>
-        /// Points the program at its settings folder and loads the settings, before Form1 exists.
+        /// Points the program at its settings folder and loads the settings, before Form1 exists;
+        /// starts the periodic backup.
         /// </summary>
         public static void Start(string settingsFolder)
         {
@@ -24,6 +25,7 @@ namespace ZalleDor
             Directory.CreateDirectory(settingsFolder);
             MainWorker.userPathFile = settingsFolder + "\\NAQP.mdb";
             Variables.LoadSettings();
+            Backup.StartBackupTimer();
         }
     }
 }
