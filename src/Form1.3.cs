@@ -279,10 +279,25 @@ namespace ZalleDor
 
         private void SubscribeRigInterface(RigInterface rig)
         {
+            rig.FrequencyPolled = khz => BeginInvoke(new Action(() => ShowRigFrequency(khz)));
+        }
+
+        private string rigKhz;
+
+        // The box follows the radio (a spot jumped to stays until it moves), and the contest band.
+        private void ShowRigFrequency(string khz)
+        {
+            if (khz != rigKhz || txtEntryFrequency.TextLength == 0) { txtEntryFrequency.Text = rigKhz = khz; }
+            string band = Frequency.BandOfFrequency(khz);
+            if (band.Length > 0 && band != Variables.currentBand)
+            {
+                mnuBand_Click(bandToolStripMenuItem.DropDownItems.Cast<ToolStripItem>().First(i => i.Text == band), EventArgs.Empty);
+            }
         }
 
         private void SubscribeCWSendingComplete()
         {
+            CW.SendingComplete = () => BeginInvoke(new Action(() => lblSmallDialogue.Visible = false));
         }
 
         #endregion

@@ -240,6 +240,14 @@ namespace ZalleDor
         /// </summary>
         public static void PostEnterProcessing(Form form, TextBox call, TextBox frequency)
         {
+            VariablesQSORecord qso;
+            lock (QSOList.QSOlist) { qso = QSOList.QSOlist.Last(); }
+            if (Variables.SpotStationsOnEntry && qso.fldFrequency.Length > 0) { telnetWorker.SpotOnEntry(qso); }
+            form.Invoke(new Action(() =>
+            {
+                DXFiltering.MarkDupes();
+                if (DXFiltering.JumpToNextDXSpotOnEntry) { DXFiltering.JumpToNextSpot(call, frequency, qso.fldFrequency); }
+            }));
         }
 
         public static void CheckStatusOfSavingThread(BackgroundWorker worker, Label label)
