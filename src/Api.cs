@@ -10,16 +10,14 @@ using System.Windows.Forms;
 
 namespace ZalleDor
 {
-    /// <summary>
-    /// TCP API for outside programs, on N3FJPTCP.Address:Port while Variables.N3FJPTCPEnabled is
-    /// set. One command a line, each answered by one line "OK ..." or "ERROR ...":
-    ///   SET control text   sets a handed control (e.g. txtEntryCall) to the rest of the line
-    ///   LOG                logs the contact as Enter does
-    ///   CLEAR              empties the entry boxes
-    ///   LIST [count]       relists the main list (the last count contacts, or all)
-    ///   TIMER ON|OFF       resumes or pauses the file timer
-    /// Every change of a handed control goes to every connected program as "CHANGE control text".
-    /// </summary>
+    // TCP API for outside programs, on N3FJPTCP.Address:Port while Variables.N3FJPTCPEnabled is
+    // set. One command a line, each answered by one line "OK ..." or "ERROR ...":
+    // SET control text   sets a handed control (e.g. txtEntryCall) to the rest of the line
+    // LOG                logs the contact as Enter does
+    // CLEAR              empties the entry boxes
+    // LIST [count]       relists the main list (the last count contacts, or all)
+    // TIMER ON|OFF       resumes or pauses the file timer
+    // Every change of a handed control goes to every connected program as "CHANGE control text".
     public static class N3FJPTCP
     {
         [Saved] public static string Address = "127.0.0.1";
@@ -167,7 +165,7 @@ namespace ZalleDor
 
     public static class N3FJPAPIClient
     {
-        /// <summary>Drops the connected programs.</summary>
+        // Drops the connected programs.
         public static void CloseClient()
         {
             lock (N3FJPTCP.clients)

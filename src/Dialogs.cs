@@ -7,9 +7,7 @@ using System.Windows.Forms;
 
 namespace ZalleDor
 {
-    /// <summary>
-    /// The title shown at start; it closes itself.
-    /// </summary>
+    // The title shown at start; it closes itself.
     public class frmFENVIDEXLogo : Form
     {
         public frmFENVIDEXLogo()
@@ -26,10 +24,8 @@ namespace ZalleDor
         }
     }
 
-    /// <summary>
-    /// Registration: takes a callsign and a password. The code holds no key scheme, so no
-    /// password is accepted and the registration status is never changed here.
-    /// </summary>
+    // Registration: takes a callsign and a password. The code holds no key scheme, so no
+    // password is accepted and the registration status is never changed here.
     public class frmSplash : Form
     {
         public frmSplash()
@@ -61,9 +57,7 @@ namespace ZalleDor
         }
     }
 
-    /// <summary>
-    /// Sets VoiceNavigationEnabled: 0 off, 1 the call box only, 2 every box with a wave file.
-    /// </summary>
+    // Sets VoiceNavigationEnabled: 0 off, 1 the call box only, 2 every box with a wave file.
     public class frmVoiceNavigation : Form
     {
         public frmVoiceNavigation()
@@ -87,9 +81,7 @@ namespace ZalleDor
         }
     }
 
-    /// <summary>
-    /// A window around one read-only table.
-    /// </summary>
+    // A window around one read-only table.
     public class frmTable : Form
     {
         public frmTable(string title, int width, string[] headers, IEnumerable<string[]> rows)
@@ -105,9 +97,7 @@ namespace ZalleDor
         }
     }
 
-    /// <summary>
-    /// Contacts of the open log by band (rows) and mode (columns), with totals.
-    /// </summary>
+    // Contacts of the open log by band (rows) and mode (columns), with totals.
     public class frmStatistics : frmTable
     {
         public frmStatistics() : base("Statistics", 460, Headers(), Rows())
@@ -136,9 +126,7 @@ namespace ZalleDor
         }
     }
 
-    /// <summary>
-    /// US amateur license privileges (FCC Part 97) on the contest bands, in kHz.
-    /// </summary>
+    // US amateur license privileges (FCC Part 97) on the contest bands, in kHz.
     public class frmFrequencyPrivileges : frmTable
     {
         public frmFrequencyPrivileges() : base("US Frequency Privileges (kHz)", 1060, new[] { "Band", "Extra", "Advanced", "General", "Technician" }, new[]
@@ -154,9 +142,7 @@ namespace ZalleDor
         }
     }
 
-    /// <summary>
-    /// Bars of contacts per UTC hour, from the first contact's hour to the last's.
-    /// </summary>
+    // Bars of contacts per UTC hour, from the first contact's hour to the last's.
     public class frmGraph : Form
     {
         public frmGraph()

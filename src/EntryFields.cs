@@ -7,10 +7,8 @@ using System.Windows.Forms;
 
 namespace ZalleDor
 {
-    /// <summary>
-    /// The countries of Countries.txt, shipped beside the program: one line each of name,
-    /// continent and prefixes.
-    /// </summary>
+    // The countries of Countries.txt, shipped beside the program: one line each of name,
+    // continent and prefixes.
     public static class CountryList
     {
         public static List<string[]> Countries = new List<string[]>();
@@ -37,9 +35,7 @@ namespace ZalleDor
         }
     }
 
-    /// <summary>
-    /// The country data with the countries worked marked.
-    /// </summary>
+    // The country data with the countries worked marked.
     public class frmCountryList : Form
     {
         public frmCountryList()
@@ -63,10 +59,8 @@ namespace ZalleDor
 
     public static class Lookups
     {
-        /// <summary>
-        /// The country (name, continent, prefixes) with the longest prefix that starts the call;
-        /// null when none does.
-        /// </summary>
+        // The country (name, continent, prefixes) with the longest prefix that starts the call;
+        // null when none does.
         public static string[] LookupCountry(string call)
         {
             string[] found = null;
@@ -88,9 +82,7 @@ namespace ZalleDor
             return found;
         }
 
-        /// <summary>
-        /// The call up to and including its first digit after the first character.
-        /// </summary>
+        // The call up to and including its first digit after the first character.
         public static string CallPrefix(string call)
         {
             int i = call.IndexOfAny("0123456789".ToCharArray(), 1);
@@ -100,9 +92,7 @@ namespace ZalleDor
 
     public static class Radio
     {
-        /// <summary>
-        /// The contest mode group of a mode: CW, PH or DIG.
-        /// </summary>
+        // The contest mode group of a mode: CW, PH or DIG.
         public static string PH_CWorDig(string mode)
         {
             switch ((mode ?? "").ToUpper())
@@ -121,18 +111,14 @@ namespace ZalleDor
             }
         }
 
-        /// <summary>
-        /// A typed mode is logged in the menu's spelling, so dupes and statistics see one mode.
-        /// </summary>
+        // A typed mode is logged in the menu's spelling, so dupes and statistics see one mode.
         public static void OverrideMode(TextBox mode)
         {
             mode.Text = mode.Text.Trim().ToUpper();
         }
     }
 
-    /// <summary>
-    /// Name and SPC of every call worked, kept from contest to contest in History.txt.
-    /// </summary>
+    // Name and SPC of every call worked, kept from contest to contest in History.txt.
     public static class HistoryFile
     {
         public static Dictionary<string, string[]> Calls = new Dictionary<string, string[]>();
@@ -142,10 +128,8 @@ namespace ZalleDor
             get { return MainWorker.userPathSettings + "\\History.txt"; }
         }
 
-        /// <summary>
-        /// Adds the log's calls to the history read at start and writes it all, so the calls of
-        /// earlier contests stay.
-        /// </summary>
+        // Adds the log's calls to the history read at start and writes it all, so the calls of
+        // earlier contests stay.
         public static void CreateHistoryFile()
         {
             foreach (VariablesQSORecord q in QSOList.QSOlist)
@@ -169,10 +153,8 @@ namespace ZalleDor
 
     public static partial class StringFunctions
     {
-        /// <summary>
-        /// Once the text before the caret and this key start one name only, the box takes the
-        /// whole name and the key becomes a handled space, which tabs on.
-        /// </summary>
+        // Once the text before the caret and this key start one name only, the box takes the
+        // whole name and the key becomes a handled space, which tabs on.
         public static void InStringKeyPressLookup(KeyPressEventArgs e, TextBox box, List<string> names, List<int> counters)
         {
             if (e.Handled || e.KeyChar < 32) { return; }

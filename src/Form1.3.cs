@@ -328,10 +328,8 @@ namespace ZalleDor
             }
         }
 
-        /// <summary>
-        /// Picks up what another copy sharing the log file did: contacts it added, or a log it
-        /// rebuilt (sort, new contest), which its stamp file tells.
-        /// </summary>
+        // Picks up what another copy sharing the log file did: contacts it added, or a log it
+        // rebuilt (sort, new contest), which its stamp file tells.
         private void ReloadIfLogChanged()
         {
             // Our own save is under way, or a TCP client's log is the server's.

@@ -2,6 +2,7 @@ namespace ZalleDor
 {
     using System;
     using System.Drawing;
+    using System.Reflection;
     using System.Windows.Forms;
 
     partial class Form1
@@ -39,9 +40,7 @@ namespace ZalleDor
         // The next free place in the entry row, left to right in tab order.
         private int entryColumn;
 
-        /// <summary>
-        /// One entry box; a visible one takes the next place in the row under its caption.
-        /// </summary>
+        // One entry box; a visible one takes the next place in the row under its caption.
         private TextBox Entry(string name, string caption, KeyPressEventHandler keyPress)
         {
             TextBox t = new TextBox { Name = "txtEntry" + name, Font = new Font("Microsoft Sans Serif", 14F), Visible = caption != null };
@@ -101,47 +100,19 @@ namespace ZalleDor
             lblEntryRSTR = (Label)Controls["lblEntryRSTR"];
 
             // Boxes of other contests' exchanges: kept for the record, not shown in the NAQP.
-            txtEntryAge = Entry("Age", null, txtEntryAge_KeyPress);
-            txtEntryARCI = Entry("ARCI", null, txtEntryARCI_KeyPress);
-            txtEntryCategory = Entry("Category", null, txtEntryCategory_KeyPress);
-            txtEntryCheck = Entry("Check", null, txtEntryCheck_KeyPress);
-            txtEntryClass = Entry("Class", null, txtEntryClass_KeyPress);
+            foreach (string name in new[] {
+                "Age", "ARCI", "Category", "Check", "Class", "Section", "CountyR", "CQZone", "Fists",
+                "Grid", "IARUzone", "IOTA", "ITUz", "LightHouse", "Other1", "Other2", "Other3",
+                "Other4", "Other5", "Other6", "Other7", "Other8", "Points", "Power", "Precedence",
+                "Prefix", "PropMode", "QSLConfByR", "QSLConfByS", "QSLR", "QSLS", "QTHGroup",
+                "SatName", "SerialNoR", "SPC", "State", "1010", "TimeOff" })
+            {
+                TextBox t = Entry(name, null, (KeyPressEventHandler)Delegate.CreateDelegate(typeof(KeyPressEventHandler), this, "txtEntry" + name + "_KeyPress"));
+                GetType().GetField(t.Name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(this, t);
+            }
             txtEntryClass.Leave += txtEntryClass_Leave;
-            txtEntrySection = Entry("Section", null, txtEntrySection_KeyPress);
-            txtEntryCountyR = Entry("CountyR", null, txtEntryCountyR_KeyPress);
-            txtEntryCQZone = Entry("CQZone", null, txtEntryCQZone_KeyPress);
-            txtEntryFists = Entry("Fists", null, txtEntryFists_KeyPress);
-            txtEntryGrid = Entry("Grid", null, txtEntryGrid_KeyPress);
-            txtEntryIARUzone = Entry("IARUzone", null, txtEntryIARUzone_KeyPress);
-            txtEntryIOTA = Entry("IOTA", null, txtEntryIOTA_KeyPress);
-            txtEntryITUz = Entry("ITUz", null, txtEntryITUz_KeyPress);
-            txtEntryLightHouse = Entry("LightHouse", null, txtEntryLightHouse_KeyPress);
-            txtEntryOther1 = Entry("Other1", null, txtEntryOther1_KeyPress);
-            txtEntryOther2 = Entry("Other2", null, txtEntryOther2_KeyPress);
-            txtEntryOther3 = Entry("Other3", null, txtEntryOther3_KeyPress);
-            txtEntryOther4 = Entry("Other4", null, txtEntryOther4_KeyPress);
-            txtEntryOther5 = Entry("Other5", null, txtEntryOther5_KeyPress);
-            txtEntryOther6 = Entry("Other6", null, txtEntryOther6_KeyPress);
-            txtEntryOther7 = Entry("Other7", null, txtEntryOther7_KeyPress);
-            txtEntryOther8 = Entry("Other8", null, txtEntryOther8_KeyPress);
-            txtEntryPoints = Entry("Points", null, txtEntryPoints_KeyPress);
-            txtEntryPower = Entry("Power", null, txtEntryPower_KeyPress);
-            txtEntryPrecedence = Entry("Precedence", null, txtEntryPrecedence_KeyPress);
-            txtEntryPrefix = Entry("Prefix", null, txtEntryPrefix_KeyPress);
-            txtEntryPropMode = Entry("PropMode", null, txtEntryPropMode_KeyPress);
-            txtEntryQSLConfByR = Entry("QSLConfByR", null, txtEntryQSLConfByR_KeyPress);
-            txtEntryQSLConfByS = Entry("QSLConfByS", null, txtEntryQSLConfByS_KeyPress);
-            txtEntryQSLR = Entry("QSLR", null, txtEntryQSLR_KeyPress);
-            txtEntryQSLS = Entry("QSLS", null, txtEntryQSLS_KeyPress);
-            txtEntryQTHGroup = Entry("QTHGroup", null, txtEntryQTHGroup_KeyPress);
-            txtEntrySatName = Entry("SatName", null, txtEntrySatName_KeyPress);
-            txtEntrySerialNoR = Entry("SerialNoR", null, txtEntrySerialNoR_KeyPress);
-            txtEntrySPC = Entry("SPC", null, txtEntrySPC_KeyPress);
-            txtEntryState = Entry("State", null, txtEntryState_KeyPress);
             txtEntryState.TextChanged += txtEntryState_TextChanged;
-            txtEntry1010 = Entry("1010", null, txtEntry1010_KeyPress);
             txtEntry1010.TextChanged += txtEntry1010_TextChanged;
-            txtEntryTimeOff = Entry("TimeOff", null, txtEntryTimeOff_KeyPress);
 
             lblDialogue = Caption("lblDialogue", "", 10, 100, 900, 62);
             lblSmallDialogue = Caption("lblSmallDialogue", "", 920, 100, 400, 28);

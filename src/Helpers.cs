@@ -10,9 +10,7 @@ namespace ZalleDor
 {
     public static class FormFunctions
     {
-        /// <summary>
-        /// Sets (append 0) or appends (append 1) a control's text; safe from the worker thread.
-        /// </summary>
+        // Sets (append 0) or appends (append 1) a control's text; safe from the worker thread.
         public static void SetTextToControl(Form form, Control control, string text, int append, bool refresh)
         {
             if (form.InvokeRequired)
@@ -61,9 +59,7 @@ namespace ZalleDor
             return s.Length > 0 ? (int)s[0] : 0;
         }
 
-        /// <summary>
-        /// Splits one line at commas; a field in double quotes may hold commas.
-        /// </summary>
+        // Splits one line at commas; a field in double quotes may hold commas.
         public static List<string> ParseCommaDelimitedData(string line)
         {
             List<string> fields = new List<string>();
@@ -121,10 +117,8 @@ namespace ZalleDor
 
 namespace FENVIDEXLibrary
 {
-    /// <summary>
-    /// Key/value preferences in an XML file. Keys are kept as attribute values, since they may be
-    /// column captions such as "# R".
-    /// </summary>
+    // Key/value preferences in an XML file. Keys are kept as attribute values, since they may be
+    // column captions such as "# R".
     public class UserPreferencesGeneric
     {
         private readonly Dictionary<string, string> values = new Dictionary<string, string>();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Data.OleDb;
@@ -10,9 +11,7 @@ using System.Windows.Forms;
 
 namespace ZalleDor
 {
-    /// <summary>
-    /// Holds the one connection to the log file, opened on demand.
-    /// </summary>
+    // Holds the one connection to the log file, opened on demand.
     public static class AccessDatabaseManager
     {
         private static OleDbConnection connection;
@@ -99,12 +98,10 @@ namespace ZalleDor
             return qso;
         }
 
-        /// <summary>
-        /// Runs a query on the log and hands back its records.
-        /// </summary>
-        private static System.Collections.Generic.List<VariablesQSORecord> Query(string path, string sql, int aboveKey)
+        // Runs a query on the log and hands back its records.
+        private static List<VariablesQSORecord> Query(string path, string sql, int aboveKey)
         {
-            System.Collections.Generic.List<VariablesQSORecord> records = new System.Collections.Generic.List<VariablesQSORecord>();
+            List<VariablesQSORecord> records = new List<VariablesQSORecord>();
             lock (AccessDatabaseManager.DbLock)
             {
                 using (OleDbCommand cmd = new OleDbCommand(sql, AccessDatabaseManager.GetConnection(path)))
@@ -130,9 +127,7 @@ namespace ZalleDor
             UpdateLogFile(path);
         }
 
-        /// <summary>
-        /// Appends the records that other copies added above the last key loaded.
-        /// </summary>
+        // Appends the records that other copies added above the last key loaded.
         public static void UpdateLogFile(string path)
         {
             var records = Query(path, "SELECT * FROM tblContacts WHERE fldPrimaryKey > @key ORDER BY fldPrimaryKey", LastLoadedPrimaryKeyNumberIncrement);
@@ -143,9 +138,7 @@ namespace ZalleDor
             }
         }
 
-        /// <summary>
-        /// Stores one record; keepOpen 1 leaves the connection open for the next record.
-        /// </summary>
+        // Stores one record; keepOpen 1 leaves the connection open for the next record.
         public static void AddRecord(VariablesQSORecord qso, int keepOpen)
         {
             lock (AccessDatabaseManager.DbLock)
@@ -183,19 +176,15 @@ namespace ZalleDor
             QSOListTemp.QSOlistTemp.AddRange(Query(path, sql, 0));
         }
 
-        /// <summary>
-        /// Stamps a file beside the log, which other copies sharing the log watch: records were
-        /// edited in place (true) or the log was rebuilt (false).
-        /// </summary>
+        // Stamps a file beside the log, which other copies sharing the log watch: records were
+        // edited in place (true) or the log was rebuilt (false).
         public static void WriteEditDeleteFile(string path, bool edited)
         {
             File.WriteAllText(path + ".stamp", DateTime.UtcNow.Ticks + "," + System.Net.Dns.GetHostName() + "," + edited);
         }
 
-        /// <summary>
-        /// Fills the list newest first: the whole log, or with ListPreviousMatchesOnCallTab only the
-        /// contacts of the call being entered. A count of -1 lists them all.
-        /// </summary>
+        // Fills the list newest first: the whole log, or with ListPreviousMatchesOnCallTab only the
+        // contacts of the call being entered. A count of -1 lists them all.
         public static void ListCallsInMainList(Form form, ListView lv, int count)
         {
             string call = form.Controls["txtEntryCall"].Text.Trim().ToUpper();
@@ -219,9 +208,7 @@ namespace ZalleDor
             lv.Items.Insert(index < 0 ? 0 : index, BuildRow(qso));
         }
 
-        /// <summary>
-        /// One row of the main list, its 65 columns in the header order of Form1_Load.
-        /// </summary>
+        // One row of the main list, its 65 columns in the header order of Form1_Load.
         private static ListViewItem BuildRow(VariablesQSORecord qso)
         {
             ListViewItem item = new ListViewItem(qso.fldPrimaryKey.ToString());
@@ -235,9 +222,7 @@ namespace ZalleDor
             return item;
         }
 
-        /// <summary>
-        /// After a contact is saved, from the worker thread: spot on entry and jump to next spot.
-        /// </summary>
+        // After a contact is saved, from the worker thread: spot on entry and jump to next spot.
         public static void PostEnterProcessing(Form form, TextBox call, TextBox frequency)
         {
             VariablesQSORecord qso;

@@ -7,9 +7,7 @@ using ZalleDor;
 
 namespace NAQP
 {
-    /// <summary>
-    /// The multipliers other than sections, per band.
-    /// </summary>
+    // The multipliers other than sections, per band.
     public static class OtherMultiplierLists
     {
         // The sections: US states with DC, then the Canadian provinces and territories.
@@ -58,9 +56,7 @@ namespace NAQP
 
 namespace ZalleDor
 {
-    /// <summary>
-    /// The sections as a grid of boxes, the ones worked on any band colored.
-    /// </summary>
+    // The sections as a grid of boxes, the ones worked on any band colored.
     public class frmStateProvMap : Form
     {
         public static readonly Color Worked = Color.Gold;
@@ -80,9 +76,7 @@ namespace ZalleDor
             }
         }
 
-        /// <summary>
-        /// One box a section, in rows of eight filling the area.
-        /// </summary>
+        // One box a section, in rows of eight filling the area.
         public static Dictionary<string, Label> Boxes(Control parent, Rectangle area)
         {
             Dictionary<string, Label> boxes = new Dictionary<string, Label>();

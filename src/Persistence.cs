@@ -7,9 +7,7 @@ using FENVIDEXLibrary;
 
 namespace ZalleDor
 {
-    /// <summary>
-    /// Lays a form out for the screen and keeps its place and size between runs.
-    /// </summary>
+    // Lays a form out for the screen and keeps its place and size between runs.
     public static class FormResize
     {
         // Fits a form designed at designWidth x designHeight to the working area less a margin, times scale.
@@ -88,9 +86,7 @@ namespace ZalleDor
         }
     }
 
-    /// <summary>
-    /// Copies of the log, named by date, in a Backup folder beside it.
-    /// </summary>
+    // Copies of the log, named by date, in a Backup folder beside it.
     public static class Backup
     {
         private static Timer timer;

@@ -14,10 +14,8 @@ namespace ZalleDor
             Application.Run(new Form1());
         }
 
-        /// <summary>
-        /// Points the program at its settings folder and loads the settings, before Form1 exists;
-        /// starts the periodic backup.
-        /// </summary>
+        // Points the program at its settings folder and loads the settings, before Form1 exists;
+        // starts the periodic backup.
         public static void Start(string settingsFolder)
         {
             MainWorker.userPathSettings = settingsFolder;

@@ -13,9 +13,7 @@ namespace ZalleDor
         public const string FullTitle = "FENVIDEX's NAQP Contest Log " + ProgramVersion;
     }
 
-    /// <summary>
-    /// Marks a static field that LoadSettings and SaveSettings keep in Settings.xml.
-    /// </summary>
+    // Marks a static field that LoadSettings and SaveSettings keep in Settings.xml.
     [AttributeUsage(AttributeTargets.Field)]
     public class SavedAttribute : Attribute
     {
@@ -125,10 +123,8 @@ namespace ZalleDor
         }
     }
 
-    /// <summary>
-    /// One contact. The fields stand in the order of the main list's columns, which the row
-    /// builder and the database table follow; date and time share one column.
-    /// </summary>
+    // One contact. The fields stand in the order of the main list's columns, which the row
+    // builder and the database table follow; date and time share one column.
     public class VariablesQSORecord
     {
         public int fldPrimaryKey;

@@ -14,10 +14,8 @@ using ZalleDor;
 
 namespace ZalleDor.Tests
 {
-    /// <summary>
-    /// Starts Form1 as Program does, on one UI thread for the whole run, with a fresh settings
-    /// folder and the settings' defaults.
-    /// </summary>
+    // Starts Form1 as Program does, on one UI thread for the whole run, with a fresh settings
+    // folder and the settings' defaults.
     public sealed class Harness : IDisposable
     {
         private static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
@@ -34,7 +32,7 @@ namespace ZalleDor.Tests
             ui.Start();
         }
 
-        /// <summary>Runs a test's body on the UI thread.</summary>
+        // Runs a test's body on the UI thread.
         public static void Ui(Action body)
         {
             ExceptionDispatchInfo error = null;
@@ -56,7 +54,7 @@ namespace ZalleDor.Tests
             return folder;
         }
 
-        /// <summary>Starts the program on a folder; a fresh one unless given.</summary>
+        // Starts the program on a folder; a fresh one unless given.
         public Harness(string folder = null, Action beforeLoad = null)
         {
             // Reading the settings starts their classes, some of which make windows: so on the UI
@@ -94,7 +92,7 @@ namespace ZalleDor.Tests
             Get<TextBox>("txtEntry" + box).Text = text;
         }
 
-        /// <summary>Logs a contact as Enter in the call box does, and waits for the save.</summary>
+        // Logs a contact as Enter in the call box does, and waits for the save.
         public void Log(string call, string name = "", string spc = "")
         {
             Set("Call", call);
