@@ -173,6 +173,15 @@ namespace ZalleDor
             txtEntryCall.Focus();
         }
 
+        // The list, multipliers and score, after the log was loaded again.
+        private void RefreshFromLog()
+        {
+            UpdateMultiplierListsOnLoad();
+            ColorSectionsWorkedOnLoad();
+            UpdateScoreLabels();
+            MainWorker.ListCallsInMainList(this, listView1, -1);
+        }
+
         private void mnuStartANewContestUsingTheCurrentDatabaseToolStripMenuItem_Click(object sender, EventArgs e)
         {
             if (MessageBox.Show("The log in " + MainWorker.userPathFile + " is backed up and then emptied for a new contest.  Continue?", "Start a New Contest", MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK)
@@ -184,10 +193,7 @@ namespace ZalleDor
             MainWorker.CreateNewAccessDatabase(MainWorker.userPathFile);
             MainWorker.OpenLogFile(MainWorker.userPathFile);
             AccessDatabaseManager.CloseMDBConnection();
-            UpdateMultiplierListsOnLoad();
-            ColorSectionsWorkedOnLoad();
-            UpdateScoreLabels();
-            MainWorker.ListCallsInMainList(this, listView1, -1);
+            RefreshFromLog();
             MainWorker.WriteEditDeleteFile(MainWorker.userPathFile, false);
             fileTimer.Enabled = true;
         }
@@ -350,10 +356,7 @@ namespace ZalleDor
             AccessDatabaseManager.CloseMDBConnection();
             if (rebuilt || QSOList.QSOlist.Count != count)
             {
-                UpdateMultiplierListsOnLoad();
-                ColorSectionsWorkedOnLoad();
-                UpdateScoreLabels();
-                MainWorker.ListCallsInMainList(this, listView1, -1);
+                RefreshFromLog();
             }
         }
 
@@ -423,10 +426,7 @@ namespace ZalleDor
                 QSOList.QSOlist.Add(qso);
                 NetworkLogging.formNetworkDisplay.ShowContact(qso);
             }
-            UpdateMultiplierListsOnLoad();
-            ColorSectionsWorkedOnLoad();
-            UpdateScoreLabels();
-            MainWorker.ListCallsInMainList(this, listView1, -1);
+            RefreshFromLog();
         }
 
         private void TellTCPClientsAboutFileChange()

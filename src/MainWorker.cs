@@ -46,7 +46,7 @@ namespace ZalleDor
     {
         public static void FinalCheckBeforeAdding(ref VariablesQSORecord qso)
         {
-            foreach (FieldInfo f in typeof(VariablesQSORecord).GetFields())
+            foreach (FieldInfo f in MainWorker.RecordFields)
             {
                 if (f.FieldType == typeof(string) && f.GetValue(qso) == null) { f.SetValue(qso, ""); }
             }
@@ -63,7 +63,7 @@ namespace ZalleDor
         public static int CCounter;
 
         // The record's fields in column order; every one but the key is a table column.
-        private static readonly FieldInfo[] RecordFields = typeof(VariablesQSORecord).GetFields();
+        internal static readonly FieldInfo[] RecordFields = typeof(VariablesQSORecord).GetFields();
         private static readonly FieldInfo[] DataFields = RecordFields.Where(f => f.Name != "fldPrimaryKey").ToArray();
 
         private static int Execute(string path, string sql, bool keepOpen)

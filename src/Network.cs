@@ -133,11 +133,10 @@ namespace ZalleDor
         public static bool TCPEntryVerified = true;
         public static NetworkBandAndChat NBaC = new NetworkBandAndChat();
         public static frmNetworkDisplay formNetworkDisplay = new frmNetworkDisplay();
-        private static readonly FieldInfo[] Fields = typeof(VariablesQSORecord).GetFields();
 
         public static string CreateStringRecord(VariablesQSORecord qso)
         {
-            return new XElement("QSO", Fields.Select(f => new XElement(f.Name, f.GetValue(qso)))).ToString(SaveOptions.DisableFormatting);
+            return new XElement("QSO", MainWorker.RecordFields.Select(f => new XElement(f.Name, f.GetValue(qso)))).ToString(SaveOptions.DisableFormatting);
         }
 
         // The reverse of CreateStringRecord, for one record or several in a row.
@@ -146,7 +145,7 @@ namespace ZalleDor
             return XElement.Parse("<LOG>" + xml + "</LOG>").Elements().Select(e =>
             {
                 VariablesQSORecord qso = new VariablesQSORecord();
-                foreach (FieldInfo f in Fields)
+                foreach (FieldInfo f in MainWorker.RecordFields)
                 {
                     f.SetValue(qso, Convert.ChangeType((string)e.Element(f.Name), f.FieldType, CultureInfo.InvariantCulture));
                 }
