@@ -21,15 +21,21 @@ namespace ZalleDor
 {
     public partial class Form1 : Form 
     {
-        private void sortLogOnDateToolStripMenuItem_Click(object sender, EventArgs e)
+        // A TCP network client has no direct access to the database file, so the sort and the
+        // new contest are refused before anything is touched.
+        private bool RefusedOnTCPClient()
         {
-            // A TCP network client has no direct access to the database file, so the sort is
-            // refused before anything is touched.
             if (NetworkLogging.TCPNetworkLogging && NetworkLogging.TCPNetworkClient)
             {
                 MessageBox.Show("This is a TCP Network client.  When using the TCP Network logging method, only the server " + NetworkBandAndChat.ServerName + " can perform this function." + "\r\n" + "\r\n" + "Please either switch to the File Share Network method (Settings > Network) or have the server perform this function.", "Direct Database File Access is Required", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                return;
+                return true;
             }
+            return false;
+        }
+
+        private void sortLogOnDateToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (RefusedOnTCPClient()) { return; }
 
             // The file timer is stopped for the whole operation and restarted on every path,
             // including Cancel.

@@ -160,7 +160,6 @@ namespace ZalleDor
         {
             Variables.currentBand = ((ToolStripMenuItem)sender).Text;
             mnuBandCheckOnStartup();
-            // The multipliers and sections shown are the new band's.
             UpdateMultiplierListsOnLoad();
             ColorSectionsWorkedOnLoad();
             txtEntryCall.Focus();
@@ -184,7 +183,7 @@ namespace ZalleDor
 
         private void mnuStartANewContestUsingTheCurrentDatabaseToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            if (MessageBox.Show("The log in " + MainWorker.userPathFile + " is backed up and then emptied for a new contest.  Continue?", "Start a New Contest", MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK)
+            if (RefusedOnTCPClient() || MessageBox.Show("The log in " + MainWorker.userPathFile + " is backed up and then emptied for a new contest.  Continue?", "Start a New Contest", MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK)
             {
                 return;
             }
@@ -195,6 +194,7 @@ namespace ZalleDor
             AccessDatabaseManager.CloseMDBConnection();
             RefreshFromLog();
             MainWorker.WriteEditDeleteFile(MainWorker.userPathFile, false);
+            TellTCPClientsAboutFileChange();
             fileTimer.Enabled = true;
         }
 
@@ -369,7 +369,12 @@ namespace ZalleDor
 
         private void SubscribeNetworkBandAndChat(NetworkBandAndChat network)
         {
-            network.Received = (message, own) => BeginInvoke(new Action(() => NetworkMessage(message, own)));
+            // The server's own contact is listed at once, before the contact limit counts it.
+            network.Received = (message, own) =>
+            {
+                if (InvokeRequired) { BeginInvoke(new Action(() => NetworkMessage(message, own))); }
+                else { NetworkMessage(message, own); }
+            };
             try
             {
                 if (NetworkLogging.TCPNetworkLogging || NetworkBandAndChat.NetworkFunctionsEnabled) { network.StartService(NetworkLogging.TCPNetworkClient); }

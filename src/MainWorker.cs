@@ -127,12 +127,14 @@ namespace ZalleDor
             UpdateLogFile(path);
         }
 
-        // Appends the records that other copies added above the last key loaded.
+        // Reads again from the last key loaded: after this copy's own save that is the key it
+        // predicted, which the file may have given another copy's contact.
         public static void UpdateLogFile(string path)
         {
-            var records = Query(path, "SELECT * FROM tblContacts WHERE fldPrimaryKey > @key ORDER BY fldPrimaryKey", LastLoadedPrimaryKeyNumberIncrement);
+            var records = Query(path, "SELECT * FROM tblContacts WHERE fldPrimaryKey >= @key ORDER BY fldPrimaryKey", LastLoadedPrimaryKeyNumberIncrement);
             lock (QSOList.QSOlist)
             {
+                QSOList.QSOlist.RemoveAll(q => q.fldPrimaryKey >= LastLoadedPrimaryKeyNumberIncrement);
                 QSOList.QSOlist.AddRange(records);
                 if (records.Count > 0) { LastLoadedPrimaryKeyNumberIncrement = records[records.Count - 1].fldPrimaryKey; }
             }

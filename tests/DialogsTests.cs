@@ -83,7 +83,15 @@ namespace ZalleDor.Tests
         });
 
         [Fact]
-        public void The31stContactOpensRegistrationThenEnds() => Run(h =>
+        public void The31stContactOpensRegistrationThenEnds() => Run(Limit);
+
+        [Fact]
+        public void The31stContactOnATCPServerToo() => Harness.Ui(() =>
+        {
+            using (Harness h = new Harness(null, () => NetworkLogging.TCPNetworkLogging = true)) { Limit(h); }
+        });
+
+        static void Limit(Harness h)
         {
             bool opened = false;
             OnOpen("frmSplash", f => opened = true);
@@ -91,6 +99,6 @@ namespace ZalleDor.Tests
             Assert.False(opened || h.Form.IsDisposed);
             h.Log("W1AW");
             Assert.True(opened && h.Form.IsDisposed);
-        });
+        }
     }
 }

@@ -110,6 +110,13 @@ namespace ZalleDor.Tests
             Pump(50);
         }
 
+        // Answers the next dialog from inside its modal loop.
+        public static void Answer(DialogResult result)
+        {
+            System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 400, Enabled = true };
+            t.Tick += (s, e) => { t.Dispose(); Application.OpenForms.Cast<Form>().Last().DialogResult = result; };
+        }
+
         public static void Pump(int milliseconds)
         {
             DateTime end = DateTime.Now.AddMilliseconds(milliseconds);

@@ -47,6 +47,12 @@ namespace ZalleDor.Tests
 
                 Talk(c, Message("CHAT", "&lt;40"), "CHAT");
                 Assert.EndsWith(": <40", formNetworkDisplay.Controls.OfType<ListBox>().Single().Items.Cast<string>().Last());
+
+                // A new contest empties the clients' logs too.
+                Harness.Answer(DialogResult.OK);
+                h.Call("mnuStartANewContestUsingTheCurrentDatabaseToolStripMenuItem_Click", null, null);
+                Assert.Empty(h.Rows());
+                Assert.EndsWith("LOG</TRANSACTION><XMLDATA></XMLDATA><EOR>", Talk(c, "", "<EOR>"));
             });
         }
 
@@ -74,6 +80,9 @@ namespace ZalleDor.Tests
                 Talk(c, add, "");
                 Assert.True(TCPEntryVerified);
                 Assert.Equal("8N5XX", h.Rows()[0][0] + h.Rows()[0][4]);
+                Harness.Answer(DialogResult.OK);
+                h.Call("mnuStartANewContestUsingTheCurrentDatabaseToolStripMenuItem_Click", null, null);
+                Assert.Equal(2, h.Rows().Count);
                 l.Stop();
             });
         }

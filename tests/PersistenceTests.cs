@@ -49,9 +49,7 @@ namespace ZalleDor.Tests
                         h.Set("TimeOn", c[2]);
                         h.Log(c[0]);
                     }
-                    // OK to the question.
-                    Timer t = new Timer { Interval = 400, Enabled = true };
-                    t.Tick += (s, e) => { t.Dispose(); Application.OpenForms.Cast<Form>().Last().DialogResult = DialogResult.OK; };
+                    Harness.Answer(DialogResult.OK);
                     h.Call("sortLogOnDateToolStripMenuItem_Click", null, null);
                     Assert.Equal("K1ABC W1AW N5XX", Calls(h));
                     Assert.Single(Directory.GetFiles(h.Folder + "/Backup"));
@@ -81,5 +79,17 @@ namespace ZalleDor.Tests
                 }
             });
         }
+
+        [Fact]
+        public void ContactLoggedWhileAnotherCopysIsUnreadGetsTheFilesKey() => Harness.Ui(() =>
+        {
+            using (Harness h = new Harness())
+            {
+                // Another copy's contact, not read yet.
+                MainWorker.AddRecord(new VariablesQSORecord { fldCall = "K1ABC" }, 0);
+                h.Log("W1AW");
+                Assert.Equal(new[] { "2W1AW", "1K1ABC" }, h.Rows().Select(r => r[0] + r[4]));
+            }
+        });
     }
 }
