@@ -122,7 +122,6 @@ namespace ZalleDor
             c.Close();
         }
 
-        // Runs on the UI thread.
         private static string Run(string line)
         {
             string[] p = line.Split(new[] { ' ' }, 3);
@@ -165,7 +164,6 @@ namespace ZalleDor
 
     public static class N3FJPAPIClient
     {
-        // Drops the connected programs.
         public static void CloseClient()
         {
             lock (N3FJPTCP.clients)

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 
 namespace ZalleDor
 {
-    // The title shown at start; it closes itself.
     public class frmFENVIDEXLogo : Form
     {
         public frmFENVIDEXLogo()
@@ -81,7 +80,6 @@ namespace ZalleDor
         }
     }
 
-    // A window around one read-only table.
     public class frmTable : Form
     {
         public frmTable(string title, int width, string[] headers, IEnumerable<string[]> rows)
@@ -97,7 +95,6 @@ namespace ZalleDor
         }
     }
 
-    // Contacts of the open log by band (rows) and mode (columns), with totals.
     public class frmStatistics : frmTable
     {
         public frmStatistics() : base("Statistics", 460, Headers(), Rows())

@@ -35,7 +35,6 @@ namespace ZalleDor
         }
     }
 
-    // The country data with the countries worked marked.
     public class frmCountryList : Form
     {
         public frmCountryList()

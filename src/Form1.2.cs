@@ -151,7 +151,7 @@ namespace ZalleDor
                 }
                 MainWorker.PostEnterProcessing(this, txtEntryCall, txtEntryFrequency);
             }
-            catch { }
+            catch (Exception ex) { e.Result = ex; }
         }
 
         private void backgroundWorker1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -181,8 +181,15 @@ namespace ZalleDor
                 MainWorker.ListCallsInMainList(this, listView1, -1);
                 FormFunctions.SetTimerEnableSafe(this, fileTimer, true);
                 accessingDatabase = false;
+                // A failed save is told once the list shows what the file holds.
+                if (e.Result is Exception) { throw (Exception)e.Result; }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message + "\r\n" + "\r\n" + "Error saving or reloading log file.");
+                fileTimer.Enabled = true;
+                accessingDatabase = false;
+            }
         }
 
         public Boolean accessingDatabase;

@@ -172,7 +172,6 @@ namespace ZalleDor
             txtEntryCall.Focus();
         }
 
-        // The list, multipliers and score, after the log was loaded again.
         private void RefreshFromLog()
         {
             UpdateMultiplierListsOnLoad();
@@ -364,7 +363,6 @@ namespace ZalleDor
 
         #region Network logging, band status and chat
 
-        // A TCP client has the whole log.
         private bool tcpLogReceived;
 
         private void SubscribeNetworkBandAndChat(NetworkBandAndChat network)

@@ -234,7 +234,7 @@ namespace ZalleDor {
       ListviewManager.SetHeaders(listView1, myList.ToArray(), true);
       ListviewManager.SetHeaderWidths(listView1, myListWidth.ToArray());
       // Column indexes here follow the order of the Add calls above, so inserting or removing a
-      // header shifts every index used below. 4 is Call, 31 Name R, 59 TrnID, 11 Cont, 17
+      // header shifts every index used below. 4 is Call, 31 Name R, 59 St / Prv / Cnt, 11 Cont, 17
       // Date/Time, 32 Name S.
       listView1.Columns[4].DisplayIndex = 1;
       listView1.Columns[31].DisplayIndex = 2;
@@ -242,12 +242,12 @@ namespace ZalleDor {
       listView1.Columns[11].DisplayIndex = 4;
       listView1.Columns[17].DisplayIndex = 5;
       listView1.Columns[32].DisplayIndex = 6;
-      // Right-aligned numeric columns: 3 Bnd, 19 Frequency, 56 # R, 57 # S, 64 Off.
+      // Right-aligned numeric columns: 3 Bnd, 19 Frequency, 56 # R, 57 # S, 63 Off.
       listView1.Columns[3].TextAlign = HorizontalAlignment.Right;
       listView1.Columns[19].TextAlign = HorizontalAlignment.Right;
       listView1.Columns[56].TextAlign = HorizontalAlignment.Right;
       listView1.Columns[57].TextAlign = HorizontalAlignment.Right;
-      listView1.Columns[64].TextAlign = HorizontalAlignment.Right;
+      listView1.Columns[63].TextAlign = HorizontalAlignment.Right;
       // Saved widths and order are applied after the defaults, so they override the widths set by
       // SetHeaderWidths and the DisplayIndex values set above.
       LoadColumnWidth();

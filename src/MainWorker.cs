@@ -11,7 +11,6 @@ using System.Windows.Forms;
 
 namespace ZalleDor
 {
-    // Holds the one connection to the log file, opened on demand.
     public static class AccessDatabaseManager
     {
         private static OleDbConnection connection;
@@ -98,7 +97,6 @@ namespace ZalleDor
             return qso;
         }
 
-        // Runs a query on the log and hands back its records.
         private static List<VariablesQSORecord> Query(string path, string sql, int aboveKey)
         {
             List<VariablesQSORecord> records = new List<VariablesQSORecord>();

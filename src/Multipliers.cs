@@ -16,7 +16,6 @@ namespace NAQP
 
         private static readonly Dictionary<string, List<string>> lists = new Dictionary<string, List<string>>();
 
-        // The multipliers of every band together.
         public static int Count
         {
             get { return lists.Values.Sum(l => l.Count); }

@@ -7,7 +7,6 @@ using FENVIDEXLibrary;
 
 namespace ZalleDor
 {
-    // Lays a form out for the screen and keeps its place and size between runs.
     public static class FormResize
     {
         // Fits a form designed at designWidth x designHeight to the working area less a margin, times scale.
@@ -86,7 +85,6 @@ namespace ZalleDor
         }
     }
 
-    // Copies of the log, named by date, in a Backup folder beside it.
     public static class Backup
     {
         private static Timer timer;

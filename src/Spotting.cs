@@ -184,7 +184,6 @@ namespace ZalleDor
         }
     }
 
-    // The DX list's order: by frequency.
     public static class FrequencyDisplaySort
     {
         public static void InsertByFrequency(ListViewItem spot)

@@ -48,7 +48,6 @@ namespace ZalleDor
         [Saved] public static string userTransmitterID = "";
         [Saved] public static string userOther1 = "";
 
-        // Window place and size.
         [Saved] public static double userFormSize = 1;
         [Saved] public static int FormLocationX;
         [Saved] public static int FormLocationY;

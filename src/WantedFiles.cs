@@ -37,12 +37,11 @@ namespace ZalleDor
                         foreach (string dataline in data)
                         {
                             VariablesWatchListRecords newSspot = new VariablesWatchListRecords();
-                            // Field 0 is the callsign and field 1 the description. A line with
-                            // fewer fields throws, which shows the message box and keeps the
-                            // records added so far.
+                            // Field 0 is the callsign and field 1 the description, empty when the
+                            // line has none.
                             List<string> xx = StringFunctions.ParseCommaDelimitedData(dataline);
                             newSspot.Call = xx[0];
-                            newSspot.Description = xx[1];
+                            newSspot.Description = xx.Count > 1 ? xx[1] : "";
                             WatchListRecords.WatchlistRecords.Add(newSspot);
                         }
                     }

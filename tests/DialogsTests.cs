@@ -11,7 +11,7 @@ namespace ZalleDor.Tests
         static void Run(Action<Harness> body) => Harness.Ui(() => { using (Harness h = new Harness()) { body(h); } });
 
         // Runs act on the first open window of that type, inside its modal loop, and closes it.
-        static void OnOpen(string type, Action<Form> act)
+        internal static void OnOpen(string type, Action<Form> act)
         {
             Timer t = new Timer { Interval = 100 };
             t.Tick += (s, e) =>

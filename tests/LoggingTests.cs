@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -34,6 +35,12 @@ namespace ZalleDor.Tests
                     h.Log("N5XX", "Ed", "TX");
                     Assert.Equal("3", h.Rows()[0][0]);
                     Assert.Equal(3, QSOList.QSOlist.Count);
+                    // A log file that takes no contact: the user is told, and the timer runs on.
+                    File.WriteAllText(MainWorker.userPathFile, "not a log");
+                    bool told = false;
+                    DialogsTests.OnOpen("MessageBoxForm", f => told = true);
+                    h.Log("K5ZD");
+                    Assert.True(told && h.Get<Timer>("fileTimer").Enabled && !h.Form.accessingDatabase);
                 }
             });
         }
